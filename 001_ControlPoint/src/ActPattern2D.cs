@@ -59,6 +59,7 @@ public class ActPattern2D : MonoBehaviour
 		nexttime = ptn.act[no].pattern[pNo].time;
 		nowNo = no;
 		endNo = ( ( System.Array )ptn.act[no].pattern ).Length;
+		add = 1;
 	}
 	
 	/// <summary>
@@ -138,9 +139,9 @@ public class ActPattern2D : MonoBehaviour
 			nexttime = ptn.act[nowNo].pattern[pNo].time;
 		}
 		value = ptn.act[nowNo].pattern[pNo].no;
-		// A hold of 0 blends towards the adjacent frame's number. The last frame is skipped
-		// because pNo + add would go past the array.
-		if ( ( ptn.act[nowNo].pattern[pNo].hold == 0 && pNo != endNo - 1 ) )
+		// A hold of 0 blends towards the adjacent frame's number, when that frame exists in the
+		// direction of play.
+		if ( ( ptn.act[nowNo].pattern[pNo].hold == 0 && pNo + add >= 0 && pNo + add < endNo ) )
 		{
 			float next = ptn.act[nowNo].pattern[pNo + add].no;
 			if ( add > 0 )
@@ -239,6 +240,7 @@ public class ActPattern2D_2Plane : MonoBehaviour
 		nexttime = ptn.act[no].pattern[pNo].time * 10;
 		nowNo = no;
 		endNo = ( ( System.Array )ptn.act[no].pattern ).Length;
+		add = 1;
 	}
 	
 	public virtual void  PatternAction ()
@@ -275,9 +277,7 @@ public class ActPattern2D_2Plane : MonoBehaviour
 							{
 								pNo = ( int )( endNo - 1 );
 								add = -1;
-								// This is not scaled by 10 while nexttime is, so the reverse
-								// countdown starts at a tenth of the frame length.
-								nowtime = ptn.act[nowNo].pattern[pNo].time;
+								nowtime = ptn.act[nowNo].pattern[pNo].time * 10;
 							}
 							else
 							{
@@ -298,7 +298,7 @@ public class ActPattern2D_2Plane : MonoBehaviour
 					}
 					else
 					{
-						nowtime = ptn.act[nowNo].pattern[pNo].time;
+						nowtime = ptn.act[nowNo].pattern[pNo].time * 10;
 					}
 				}
 			}
@@ -313,7 +313,7 @@ public class ActPattern2D_2Plane : MonoBehaviour
 		}
 		value = ptn.act[nowNo].pattern[pNo].no;
 		atras[0].atrasNo = ( int )Math.Floor( value );
-		if ( ( ptn.act[nowNo].pattern[pNo].hold == 0 && pNo != endNo - 1 ) )
+		if ( ( ptn.act[nowNo].pattern[pNo].hold == 0 && pNo + add >= 0 && pNo + add < endNo ) )
 		{
 			float next = ptn.act[nowNo].pattern[pNo + add].no;
 			if ( add > 0 )
