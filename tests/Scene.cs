@@ -12,6 +12,7 @@ public abstract class Scene
 		Host.BaseFolder = AppContext.BaseDirectory;
 		Host.Reset();
 		File.Delete(Host.PrefsFile);
+		Kayac.Lobi.SDK.LobiServer.Reset();
 	}
 
 	/// <summary>An object whose components get their inspector values before Awake, as a scene load does.</summary>
@@ -28,4 +29,19 @@ public abstract class Scene
 
 	protected static T Private<T>(object target, string field) =>
 		(T)target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
+}
+
+/// <summary>Records the messages a touch checker sends to the object it hit.</summary>
+public class Recorder : MonoBehaviour
+{
+	public readonly System.Collections.Generic.List<string> got = new System.Collections.Generic.List<string>();
+	public Vector3 at;
+	void OnMouseDown() => got.Add("OnMouseDown");
+	void OnMouseDrag() => got.Add("OnMouseDrag");
+	void make() => got.Add("make");
+	void make(Vector3 p) { got.Add("make"); at = p; }
+	void TouchPosition() => got.Add("TouchPosition");
+	void TouchPosition(Vector3 p) { got.Add("TouchPosition"); at = p; }
+	void dClick() => got.Add("dClick");
+	void changePosition() => got.Add("changePosition");
 }

@@ -242,13 +242,12 @@ public class Lobi : MonoBehaviour {
 	public void SendRanking(int stageNo)
 	{
 		userName = UserData.userName;
-		// Seconds become whole milliseconds, e.g. 12.3456s sends 12346. Sending uses the "stage"
-		// prefix while fetching uses RankingID, so both reach the same board only when RankingID
-		// is "stage".
+		// Seconds become whole milliseconds, e.g. 12.3456s sends 12346, to the board that
+		// GetRankingData reads.
 		long tmp = (long)Mathf.Round (game.g.ranking [stageNo].score * 1000.0f);
 		Debug.Log(">>>>>" + tmp);	
 		sendaccess = true;
-		LobiRankingAPIBridge.SendRanking(gameObject.name, "SendRankingCallback", "stage"+(stageNo+1), tmp);
+		LobiRankingAPIBridge.SendRanking(gameObject.name, "SendRankingCallback", RankingID+(stageNo+1), tmp);
 	}
 	private void SendRankingCallback(string Message)
 	{	

@@ -62,6 +62,7 @@ public class Quake : MonoBehaviour
 	void QuakeOn(float time)
 	{
 		stime = time;
+		sstime = time;
 	}
 
 }
