@@ -62,9 +62,9 @@ static class Program
 		var m = MenuScene.Build();
 		Host.Step();
 		ScreenChanger.Change(ScreenChanger.index["Select"]);
-		Console.WriteLine($"first start: Tips shown {m.tips.activeSelf}, stage select shown {m.select.activeSelf}");
+		Console.WriteLine($"open stage select: Tips shown {m.tips.activeSelf}, stage select shown {m.select.activeSelf}");
 		ScreenChanger.Change(ScreenChanger.index["Select"]);
-		Console.WriteLine($"stage select shown {m.select.activeSelf}");
+		Console.WriteLine($"open stage select again: stage select shown {m.select.activeSelf}");
 		foreach (Transform panel in m.grid.transform)
 			Console.WriteLine($"  panel {panel.name} at {panel.localPosition}: {MenuScene.Text(panel.gameObject, "score")} | {MenuScene.Text(panel.gameObject, "no")} | {MenuScene.Text(panel.gameObject, "time")} | {MenuScene.Text(panel.gameObject, "star")} | locked {panel.Find("Texture").gameObject.activeSelf}");
 		m.grid.transform.GetChild(0).GetComponent<UIButtonMessage>().OnClick();
