@@ -35,8 +35,8 @@ public class UIGrid : MonoBehaviour
 			if (!child.gameObject.activeSelf) continue;
 			int along = maxPerLine > 0 ? i % maxPerLine : i, line = maxPerLine > 0 ? i / maxPerLine : 0;
 			child.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * along, -cellHeight * line, child.localPosition.z)
-				: new Vector3(cellWidth * line, -cellHeight * along, child.localPosition.z);
+				? new Vector3(cellWidth * along, cellHeight * -line, child.localPosition.z)
+				: new Vector3(cellWidth * line, cellHeight * -along, child.localPosition.z);
 			i++;
 		}
 	}
