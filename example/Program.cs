@@ -5,15 +5,7 @@ using UnityEngine;
 
 static class Program
 {
-	/// <summary>An object whose components get their inspector values before Awake, as a scene load does.</summary>
-	static GameObject Make(string name, Action<GameObject> setup)
-	{
-		var go = new GameObject(name);
-		go.SetActive(false);
-		setup(go);
-		go.SetActive(true);
-		return go;
-	}
+	static GameObject Make(string name, Action<GameObject> setup) => MenuScene.Make(name, null, setup);
 
 	static TextAsset Data(string file) => new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", file)));
 

@@ -143,14 +143,19 @@ public class ControlPointTests : Scene
 		Assert.InRange(p.value, 0.2f, 1.8f);
 	}
 
-	[Fact]
-	public void TwoPlanesCrossFadeOnFrameChangeAtTenfoldTimes()
+	ActPattern2D_2Plane TwoPlanes(int act)
 	{
 		Readers();
 		GameObject Plane(string n) => Make(n, g => { g.AddComponent<MeshRenderer>(); g.AddComponent<AtrasSet2D>().AtrasReaderObj = atlas; });
-		var p0 = Plane("p0");
-		var p1 = Plane("p1");
-		var two = Make("Two", g => { var t = g.AddComponent<ActPattern2D_2Plane>(); t.planeObj = new[] { p0, p1 }; t.patternObj = pattern; }).GetComponent<ActPattern2D_2Plane>();
+		var planes = new[] { Plane("p0"), Plane("p1") };
+		return Make("Two", g => { var t = g.AddComponent<ActPattern2D_2Plane>(); t.planeObj = planes; t.patternObj = pattern; t.firstActNo = act; }).GetComponent<ActPattern2D_2Plane>();
+	}
+
+	[Fact]
+	public void TwoPlanesCrossFadeOnFrameChangeAtTenfoldTimes()
+	{
+		var two = TwoPlanes(0);
+		GameObject p0 = two.planeObj[0], p1 = two.planeObj[1];
 		RunTo(1.9f);
 		Assert.Equal((0, 0f), (p0.GetComponent<AtrasSet2D>().atrasNo, p1.GetComponent<Renderer>().material.color.a));
 		RunTo(3.2f);
@@ -163,10 +168,7 @@ public class ControlPointTests : Scene
 	[Fact]
 	public void TwoPlanesPlayReverseFramesAtTenfoldTimesToo()
 	{
-		Readers();
-		GameObject Plane(string n) => Make(n, g => { g.AddComponent<MeshRenderer>(); g.AddComponent<AtrasSet2D>().AtrasReaderObj = atlas; });
-		var planes = new[] { Plane("p0"), Plane("p1") };
-		var two = Make("Two", g => { var t = g.AddComponent<ActPattern2D_2Plane>(); t.planeObj = planes; t.patternObj = pattern; t.firstActNo = 3; }).GetComponent<ActPattern2D_2Plane>();
+		var two = TwoPlanes(3);
 		while (Private<int>(two, "add") != -1) Host.Step(0.02f);
 		RunTo(Time.time + 1.5f);
 		Assert.Equal(2, Private<int>(two, "pNo"));

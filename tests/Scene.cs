@@ -15,15 +15,7 @@ public abstract class Scene
 		Kayac.Lobi.SDK.LobiServer.Reset();
 	}
 
-	/// <summary>An object whose components get their inspector values before Awake, as a scene load does.</summary>
-	protected static GameObject Make(string name, Action<GameObject> setup = null)
-	{
-		var go = new GameObject(name);
-		go.SetActive(false);
-		setup?.Invoke(go);
-		go.SetActive(true);
-		return go;
-	}
+	protected static GameObject Make(string name, Action<GameObject> setup = null) => MenuScene.Make(name, null, setup);
 
 	protected static TextAsset Data(string file) => new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", file)));
 

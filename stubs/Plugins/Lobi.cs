@@ -63,13 +63,11 @@ namespace Kayac.Lobi.SDK
 		/// <summary>Answers result.orders (lowest score first, from the 1-based cursor) and result.self_order.</summary>
 		public static void GetRanking(string objectName, string callbackMethodName, string rankingId, RankingRange range, RankingCursorOrigin origin, int cursor, int limit)
 		{
-			var ranked = LobiServer.Board(rankingId).OrderBy(e => e.Value).Select((e, i) => new { id = e.Key, rank = i + 1, score = e.Value }).ToList();
+			var ranked = LobiServer.Board(rankingId).OrderBy(e => e.Value).Select((e, i) => (id: e.Key, entry: new Dictionary<string, string>
+				{ ["name"] = LobiServer.names[e.Key], ["rank"] = (i + 1).ToString(), ["score"] = e.Value.ToString() })).ToList();
 			int start = origin == RankingCursorOrigin.Self ? ranked.FindIndex(e => e.id == LobiServer.Self) + cursor - 1 : cursor - 1;
-			var orders = ranked.Skip(System.Math.Max(0, start)).Take(limit)
-				.Select(e => new Dictionary<string, string> { ["name"] = LobiServer.names[e.id], ["rank"] = e.rank.ToString(), ["score"] = e.score.ToString() });
-			var self = ranked.Where(e => e.id == LobiServer.Self)
-				.Select(e => new Dictionary<string, string> { ["name"] = LobiServer.names[e.id], ["rank"] = e.rank.ToString(), ["score"] = e.score.ToString() })
-				.FirstOrDefault() ?? new Dictionary<string, string>();
+			var orders = ranked.Skip(System.Math.Max(0, start)).Take(limit).Select(e => e.entry);
+			var self = ranked.Where(e => e.id == LobiServer.Self).Select(e => e.entry).FirstOrDefault() ?? new Dictionary<string, string>();
 			LobiServer.Answer(objectName, callbackMethodName, new { result = new { orders, self_order = self } });
 		}
 
