@@ -72,8 +72,13 @@ public class ControlPointTests : Scene
 		var m = sprite.GetComponent<Renderer>().material;
 		Assert.Equal(new Vector2(0.5f, 0.25f), m.mainTextureOffset);
 		Assert.Equal(new Vector2(0.5f, 0.25f), m.mainTextureScale);
-		Assert.Equal(gui ? new Vector3(2.56f, 2, 1.28f) : new Vector3(1.28f, 0.64f, 2), sprite.transform.localScale);
+		var fit = gui ? new Vector3(2.56f, 2, 1.28f) : new Vector3(1.28f, 0.64f, 2);
+		Assert.Equal(fit, sprite.transform.localScale);
 		Assert.Equal(gui ? new Vector3(1.5f, 1, 1.25f) : new Vector3(1.5f, 1.25f, 1), sprite.transform.localPosition);
+		var set = sprite.GetComponent<AtrasSet2D>();
+		set.SetAtrasNo(1);
+		set.SetAtrasNo(5);
+		Assert.Equal(fit, sprite.transform.localScale);
 	}
 
 	[Fact]
@@ -250,16 +255,18 @@ public class ControlPointTests : Scene
 	public void ClickTurnsTowardThePointAndGlidesThere()
 	{
 		Make("Camera", g => { g.tag = "MainCamera"; g.AddComponent<Camera>(); g.transform.position = new Vector3(0, 10, 0); g.transform.rotation = Quaternion.Euler(90, 0, 0); });
-		var mover = Make("Mover", g => g.AddComponent<clickCheck>().smooth = 5);
-		float x = 10 * Mathf.Tan(30 * Mathf.Deg2Rad) * 1080f / 1920f;
+		var mover = Make("Mover", g => { g.transform.position = Vector3.up; g.AddComponent<clickCheck>().smooth = 5; });
+		Host.Run(10);
+		Assert.Equal(Vector3.up, mover.transform.position);
+		float x = 9 * Mathf.Tan(30 * Mathf.Deg2Rad) * 1080f / 1920f;
 		Host.mousePosition = new Vector3(1080, 960, 0);
 		Host.mouseButtons[0] = true;
 		Host.Step(0.02f);
-		Assert.Equal(new Vector3(x * 0.1f, 0, 0), mover.transform.position);
+		Assert.Equal(new Vector3(x * 0.1f, 1, 0), mover.transform.position);
 		Assert.Equal(Vector3.right, mover.transform.forward);
 		Host.mouseButtons[0] = false;
 		Host.Run(200);
-		Assert.Equal(new Vector3(x, 0, 0), mover.transform.position);
+		Assert.Equal(new Vector3(x, 1, 0), mover.transform.position);
 	}
 
 	[Fact]
@@ -280,6 +287,8 @@ public class ControlPointTests : Scene
 	{
 		var cam = Make("Camera", g => { g.tag = "MainCamera"; g.AddComponent<Camera>(); g.transform.position = new Vector3(0, 1, 10); g.transform.rotation = Quaternion.Euler(0, 180, 0); });
 		GameObject L = new GameObject("L"), R = new GameObject("R"), LR = new GameObject("LR"), RR = new GameObject("RR");
+		LR.transform.position = new Vector3(0, 0, 2);
+		RR.transform.position = new Vector3(0, 0, -2);
 		var gui = Make("GUI", g => { var s = g.AddComponent<sideScrollSet>(); s.L_allow = L; s.R_allow = R; s.L_reset = LR; s.R_reset = RR; });
 		for (int turn = 0; turn < 2; turn++)
 		{
@@ -291,8 +300,10 @@ public class ControlPointTests : Scene
 			Assert.Equal(new Vector3(0, 1 + aspect - h, 0), gui.transform.position);
 			Assert.Equal(new Vector3(w, 1 + aspect - h, 0), L.transform.position);
 			Assert.Equal(new Vector3(-w, 1 + aspect - h, 0), R.transform.position);
-			Assert.Equal(new Vector3(-w, 1 + aspect + top, 0), LR.transform.position);
-			Assert.Equal(new Vector3(w, 1 + aspect + top, 0), RR.transform.position);
+			// The camera looks along -z, so the screen's left edge is at +x; each reset sits at its
+			// own depth (8 and 12 from the camera), 100 pixels below the top.
+			Assert.Equal(new Vector3(0.8f * w, 1 + aspect + 0.8f * top, 2), LR.transform.position);
+			Assert.Equal(new Vector3(-1.2f * w, 1 + aspect + 1.2f * top, -2), RR.transform.position);
 			Screen.SetResolution(1920, 1080, false);
 		}
 	}

@@ -100,9 +100,11 @@ public class LiquidTests : Scene
 	{
 		var wall = Wall();
 		Make("Liquid", g => { var l = g.AddComponent<Liquid2>(); l.MeshObj = wall; l.emittObj = Host.Prefab("drop"); l.value = 3; });
-		Host.Run(11, 0.05f);
+		Host.Step(0.05f);
 		var drops = Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Where(t => t.name == "drop(Clone)").ToList();
 		Assert.Equal(3, drops.Count);
+		Assert.All(drops, t => { OnWall(t.position); Assert.NotEqual(Vector3.zero, t.position); });
+		Host.Run(10, 0.05f);
 		Assert.All(drops, t => Assert.Equal(0.5f, t.localScale.x, 3));
 		Host.Run(12, 0.05f);
 		var start = drops.Select(t => t.position.y).ToList();

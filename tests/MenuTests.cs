@@ -206,6 +206,9 @@ public class MenuTests : Scene
 		Assert.True(Snd.PlaySE(Snd.se["QUAKE"]));
 		m.seSlider.GetComponent<UISlider>().Drag(0);
 		Assert.False(Snd.PlaySE(Snd.se["QUAKE"]));
+		Host.Reset();
+		m = Menu();
+		Assert.Equal((0.4f, 0.4f, 0f), (Snd.BGMaudio.volume, m.bgmSlider.GetComponent<UISlider>().sliderValue, m.seSlider.GetComponent<UISlider>().sliderValue));
 	}
 
 	[Fact]

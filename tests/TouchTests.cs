@@ -55,7 +55,8 @@ public class TouchTests : Scene
 		var gui = Box("Gui", new Vector3(0, 0, 10), new Vector3(2, 2, 2), "GUI");
 		Finger(0, center);
 		Host.Step();
-		Assert.Equal(new[] { "make" }, gui.GetComponent<Recorder>().got);
+		// Once for the moving touch and once for the mouse that the first touch also is.
+		Assert.Equal(new[] { "make", "make" }, gui.GetComponent<Recorder>().got);
 		gui.SetActive(false);
 		var other = Box("Other", new Vector3(0, 0, 20), new Vector3(2, 2, 2));
 		Host.touches.Clear();
@@ -70,12 +71,14 @@ public class TouchTests : Scene
 		var cam = Cam<TouchChecker2>(Vector3.zero, Quaternion.identity);
 		var tc = cam.GetComponent<TouchChecker2>();
 		var block = Box("Block", new Vector3(0, 0, 10), Vector3.one, "block");
-		Mouse(center, true);
+		Finger(0, center, TouchPhase.Began);
 		Host.Step();
-		Mouse(center + new Vector2(100, 0), true);
+		Host.touches[0] = new Touch { position = center + new Vector2(100, 0), phase = TouchPhase.Moved };
+		Host.Step();
+		Host.touches[0] = new Touch { position = center + new Vector2(100, 0), phase = TouchPhase.Stationary };
 		Host.Step();
 		Assert.Equal((true, World(cam, center + new Vector2(100, 0), 17)), (block.GetComponent<Rigidbody>().isKinematic, block.transform.position));
-		Mouse(center, false);
+		Host.touches.Clear();
 		Host.Step();
 		Assert.Equal((false, Vector3.down), (block.GetComponent<Rigidbody>().isKinematic, block.GetComponent<Rigidbody>().velocity));
 		block.SetActive(false);
@@ -185,13 +188,15 @@ public class TouchTests : Scene
 		var block = Box("Block", new Vector3(0, 1, 0), Vector3.one, "block");
 		block.layer = 10;
 		var rec = block.GetComponent<Recorder>();
-		Mouse(center, true);
+		Finger(0, center, TouchPhase.Began);
 		Host.Step();
 		Assert.Equal((15, "TouchPosition"), (block.layer, rec.got[0]));
-		Mouse(new Vector2(540, 1792), true);
+		Host.touches[0] = new Touch { position = new Vector2(540, 1792), phase = TouchPhase.Moved };
 		Host.Step();
 		Assert.Equal(("TouchPosition", new Vector3(0, 1, 3)), (rec.got[1], rec.at));
-		Mouse(new Vector2(540, 960), false);
+		Host.touches[0] = new Touch { position = center, phase = TouchPhase.Moved };
+		Host.Step();
+		Host.touches[0] = new Touch { position = center, phase = TouchPhase.Ended };
 		Host.Step();
 		Assert.Equal((10, "dClick", new Vector3(0, 1, 0)), (block.layer, rec.got[3], rec.at));
 	}

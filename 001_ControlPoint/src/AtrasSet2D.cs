@@ -26,6 +26,7 @@ public class AtrasSet2D : MonoBehaviour
 	float xoff;
 	float yoff;
 	Vector3 basePos;
+	Vector3 baseScale;
 	bool atrasSet;
 	AtrasRead AtrasRead;
 	public GameObject AtrasReaderObj;
@@ -60,6 +61,7 @@ public class AtrasSet2D : MonoBehaviour
 		AtrasRead = (AtrasRead)AtrasReaderObj.GetComponent( "AtrasRead" );
 		oldNo = -1;
 		basePos = transform.localPosition;
+		baseScale = transform.localScale;
 	}
 	
 	public virtual void  Update ()
@@ -86,9 +88,9 @@ public class AtrasSet2D : MonoBehaviour
 				print( "fit" );
 				if ( GuiMesh )
 				{
-					// A GUI mesh lies in the XZ plane, so height goes to Z and the current scale
-					// is multiplied rather than replaced.
-					transform.localScale = new Vector3( transform.localScale.x * a_x / 100, transform.localScale.y, transform.localScale.z * a_y / 100 );
+					// A GUI mesh lies in the XZ plane, so height goes to Z and the scale the object
+					// has at Awake is multiplied rather than replaced.
+					transform.localScale = new Vector3( baseScale.x * a_x / 100, baseScale.y, baseScale.z * a_y / 100 );
 					transform.localPosition = new Vector3( offsetX, ( float )0, offsetY ) + basePos;
 				}
 				else

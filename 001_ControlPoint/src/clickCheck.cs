@@ -9,6 +9,12 @@ public class clickCheck : MonoBehaviour
 
 	private Vector3 targetPosition;
 
+	public virtual void Start()
+	{
+		// Until the first click the object stays where it is.
+		targetPosition = ((Component)this).transform.position;
+	}
+
 	public virtual void Update()
 	{
 		if (Input.GetKey(KeyCode.Mouse0))

@@ -62,7 +62,7 @@ public class sideScrollSet : MonoBehaviour
 		// The reset buttons sit 100 pixels below the top edge, whatever the screen height.
 		Vector3 vector3 = Camera.main.ViewportToWorldPoint(new Vector3(1f, (UnityBuiltins.parseFloat(Screen.height) - 100f) / UnityBuiltins.parseFloat(Screen.height), z - R_reset.transform.position.z));
 		Vector3 vector4 = Camera.main.ViewportToWorldPoint(new Vector3(0f, (UnityBuiltins.parseFloat(Screen.height) - 100f) / UnityBuiltins.parseFloat(Screen.height), z - L_reset.transform.position.z));
-		L_reset.transform.position = new Vector3(vector3.x, vector3.y, L_reset.transform.position.z);
-		R_reset.transform.position = new Vector3(vector4.x, vector4.y, R_reset.transform.position.z);
+		L_reset.transform.position = new Vector3(vector4.x, vector4.y, L_reset.transform.position.z);
+		R_reset.transform.position = new Vector3(vector3.x, vector3.y, R_reset.transform.position.z);
 	}
 }

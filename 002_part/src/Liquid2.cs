@@ -127,6 +127,8 @@ using System;
 			
 			Debug.Log("ALLBONES" + allBones.Count + "/" + mesh.vertices.Length);
 			
+			// The first drops are placed on the skinned vertex positions, so av is filled first.
+			nowMesh();
 			for(dNo = 0;dNo < value; dNo++){
 				lobj[dNo].eObj = Instantiate(emittObj,Vector3.zero,Quaternion.identity) as GameObject;
 				RdmSet();

@@ -42,7 +42,7 @@ namespace UnityEngine
 		public static readonly List<GizmoCall> gizmos = new List<GizmoCall>();
 		internal static int screenWidth = 1080, screenHeight = 1920;
 
-		/// <summary>Clears the scene and all host state, as a new start of the program.</summary>
+		/// <summary>Ends the run (its PlayerPrefs are written, as Unity does at quit) and clears the scene and all host state, as a new start of the program.</summary>
 		public static void Reset()
 		{
 			foreach (var g in objects.ToList()) Mark(g);
@@ -53,6 +53,7 @@ namespace UnityEngine
 			Time.time = Time.deltaTime = 0; Time.frameCount = 0;
 			screenWidth = 1080; screenHeight = 1920;
 			UnityEngine.Random.InitState(0);
+			if (PlayerPrefs.prefs != null) PlayerPrefs.Save();
 			PlayerPrefs.prefs = null; LayerMask.layers = null;
 		}
 
@@ -77,6 +78,7 @@ namespace UnityEngine
 			Time.deltaTime = deltaTime;
 			Time.time += deltaTime;
 			Time.frameCount++;
+			if (Input.touchDown) mousePosition = touches[0].position;
 			var bs = Behaviours(true);
 			foreach (var b in bs)
 				if (Alive(b) && !b.started) { b.started = true; Call(b, "Start"); }
@@ -302,9 +304,12 @@ namespace UnityEngine
 	{
 		public static int touchCount => Host.touches.Count;
 		public static Touch GetTouch(int index) => Host.touches[index];
+		// As Unity's simulateMouseWithTouches: the first touch is mouse button 0 while it is down,
+		// and the mouse stays where that finger last was.
+		internal static bool touchDown => Host.touches.Count > 0 && Host.touches[0].phase < TouchPhase.Ended;
 		public static Vector3 mousePosition => Host.mousePosition;
-		public static bool GetMouseButton(int button) => Host.mouseButtons[button];
-		public static bool GetKey(KeyCode key) => key >= KeyCode.Mouse0 ? Host.mouseButtons[key - KeyCode.Mouse0] : Host.keys.Contains(key);
+		public static bool GetMouseButton(int button) => Host.mouseButtons[button] || button == 0 && touchDown;
+		public static bool GetKey(KeyCode key) => key >= KeyCode.Mouse0 ? GetMouseButton(key - KeyCode.Mouse0) : Host.keys.Contains(key);
 	}
 
 	public static class Screen
@@ -352,6 +357,8 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		internal static Dictionary<string, object> prefs;
+		// Unity writes the prefs when the program quits; a Host.Reset ends the run before it too.
+		static PlayerPrefs() => AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (prefs != null) Save(); };
 		static Dictionary<string, object> P
 		{
 			get
