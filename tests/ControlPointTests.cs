@@ -259,12 +259,11 @@ public class ControlPointTests : Scene
 		Host.Run(10);
 		Assert.Equal(Vector3.up, mover.transform.position);
 		float x = 9 * Mathf.Tan(30 * Mathf.Deg2Rad) * 1080f / 1920f;
-		Host.mousePosition = new Vector3(1080, 960, 0);
-		Host.mouseButtons[0] = true;
+		Mouse(new Vector2(1080, 960), true);
 		Host.Step(0.02f);
 		Assert.Equal(new Vector3(x * 0.1f, 1, 0), mover.transform.position);
 		Assert.Equal(Vector3.right, mover.transform.forward);
-		Host.mouseButtons[0] = false;
+		Mouse(new Vector2(1080, 960), false);
 		Host.Run(200);
 		Assert.Equal(new Vector3(x, 1, 0), mover.transform.position);
 	}

@@ -17,6 +17,8 @@ public abstract class Scene
 
 	protected static GameObject Make(string name, Action<GameObject> setup = null) => MenuScene.Make(name, null, setup);
 
+	protected static void Mouse(Vector2 at, bool down) { Host.mousePosition = at; Host.mouseButtons[0] = down; }
+
 	protected static TextAsset Data(string file) => new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", file)));
 
 	protected static T Private<T>(object target, string field) =>

@@ -24,9 +24,13 @@ public class TouchTests : Scene
 		g.AddComponent<Recorder>();
 	});
 
-	static void Finger(int id, Vector2 at, TouchPhase phase = TouchPhase.Moved) => Host.touches.Add(new Touch { fingerId = id, position = at, phase = phase });
-
-	static void Mouse(Vector2 at, bool down) { Host.mousePosition = at; Host.mouseButtons[0] = down; }
+	/// <summary>Puts finger id down, or moves it when it is already down (fingers sit in id order).</summary>
+	static void Finger(int id, Vector2 at, TouchPhase phase = TouchPhase.Moved)
+	{
+		var touch = new Touch { fingerId = id, position = at, phase = phase };
+		if (id < Host.touches.Count) Host.touches[id] = touch;
+		else Host.touches.Add(touch);
+	}
 
 	static Vector3 World(GameObject cam, Vector2 screen, float z) => cam.GetComponent<Camera>().ScreenToWorldPoint(new Vector3(screen.x, screen.y, z));
 
@@ -73,9 +77,9 @@ public class TouchTests : Scene
 		var block = Box("Block", new Vector3(0, 0, 10), Vector3.one, "block");
 		Finger(0, center, TouchPhase.Began);
 		Host.Step();
-		Host.touches[0] = new Touch { position = center + new Vector2(100, 0), phase = TouchPhase.Moved };
+		Finger(0, center + new Vector2(100, 0), TouchPhase.Moved);
 		Host.Step();
-		Host.touches[0] = new Touch { position = center + new Vector2(100, 0), phase = TouchPhase.Stationary };
+		Finger(0, center + new Vector2(100, 0), TouchPhase.Stationary);
 		Host.Step();
 		Assert.Equal((true, World(cam, center + new Vector2(100, 0), 17)), (block.GetComponent<Rigidbody>().isKinematic, block.transform.position));
 		Host.touches.Clear();
@@ -128,7 +132,7 @@ public class TouchTests : Scene
 		Finger(0, left, TouchPhase.Began);
 		Finger(1, right, TouchPhase.Began);
 		Host.Step();
-		Host.touches[1] = new Touch { fingerId = 1, position = right + new Vector2(0, 100), phase = TouchPhase.Moved };
+		Finger(1, right + new Vector2(0, 100), TouchPhase.Moved);
 		Host.Step();
 		Assert.Equal(World(cam, right + new Vector2(0, 100), 17) - World(cam, right, 17), b.transform.position - World(cam, right, 10));
 		Assert.Equal(World(cam, left, 10), a.transform.position);
@@ -191,12 +195,12 @@ public class TouchTests : Scene
 		Finger(0, center, TouchPhase.Began);
 		Host.Step();
 		Assert.Equal((15, "TouchPosition"), (block.layer, rec.got[0]));
-		Host.touches[0] = new Touch { position = new Vector2(540, 1792), phase = TouchPhase.Moved };
+		Finger(0, new Vector2(540, 1792), TouchPhase.Moved);
 		Host.Step();
 		Assert.Equal(("TouchPosition", new Vector3(0, 1, 3)), (rec.got[1], rec.at));
-		Host.touches[0] = new Touch { position = center, phase = TouchPhase.Moved };
+		Finger(0, center, TouchPhase.Moved);
 		Host.Step();
-		Host.touches[0] = new Touch { position = center, phase = TouchPhase.Ended };
+		Finger(0, center, TouchPhase.Ended);
 		Host.Step();
 		Assert.Equal((10, "dClick", new Vector3(0, 1, 0)), (block.layer, rec.got[3], rec.at));
 	}
