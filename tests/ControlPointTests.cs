@@ -39,6 +39,10 @@ public class ControlPointTests : Scene
 		Assert.Equal(3, r.act[3].pattern.Length);
 		var f = r.act[3].pattern[1];
 		Assert.Equal(new[] { 2f, 0.2f, 1f, 50f, 0f }, new[] { f.no, f.time, f.hold, f.ofsX, f.ofsY });
+		Readers(new TextAsset("[0,a,loop,0]\n1,0.1,1,0,0,\n-----\n[1,b,stop,0]\n2,0.1,1,0,0,\n-----\n"));
+		Host.Step();
+		r = pattern.GetComponent<ActPatternRead>();
+		Assert.Equal(new[] { "a", "b" }, Array.ConvertAll(r.act, a => a.name));
 	}
 
 	[Fact]

@@ -43,6 +43,9 @@ public class ActPattern2D : MonoBehaviour
 	
 	public virtual void  Update ()
 	{
+		// Frames advance only once Start has called PatternSet.
+		if ( endNo == 0 )
+			return;
 		PatternAction();
 		// The atlas index is truncated, so an interpolated value of 3.7 shows frame 3.
 		atras.atrasNo = ( int )value;
@@ -210,6 +213,8 @@ public class ActPattern2D_2Plane : MonoBehaviour
 	
 	public virtual void  Update ()
 	{
+		if ( endNo == 0 )
+			return;
 		PatternAction();
 		// pat drops from 1 to 0 at half a unit per second, so a full cross-fade takes two seconds.
 		if ( pat > 0 )

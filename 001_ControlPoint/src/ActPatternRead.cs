@@ -32,18 +32,19 @@ public class ActPatternRead : MonoBehaviour
 		string data = string.Empty;
 		int start = 0;
 		int end = 0;
-		int ii = 0;
-		while ( ii != - 1 )
+		int ii = - 1;
+		do
 		{
-			// The search starts at ii + 1, so a "[" at index 0 is never counted. The same offset
-			// is used in the second pass, so the two passes stay consistent.
+			// The search starts at ii + 1 from - 1, so a "[" at index 0 is counted too. The second
+			// pass starts from the same - 1, so the two passes stay consistent.
 			ii = num.IndexOf( "[", ii + 1 );
 			if ( ii != - 1 )
 				actCount++;
 		}
+		while ( ii != - 1 );
 		print( "Action 数>" + actCount );
 		act = new actPatternData[actCount];
-		start = 0;
+		start = - 1;
 		end = 0;
 		for ( int i = 0; i < actCount; i++ )
 		{

@@ -66,9 +66,9 @@ public class AtrasSet2D : MonoBehaviour
 	
 	public virtual void  Update ()
 	{
-		// The UVs are recomputed on first load or whenever the atlas number changes. Because ||
-		// binds loosest, a number change also triggers this before the reader has loaded.
-		if ( RuntimeServices.EqualityOperator( AtrasRead.loadOk, 1 ) && !atrasSet || oldNo != atrasNo )
+		// The UVs are recomputed on first load or whenever the atlas number changes, once the
+		// reader has loaded.
+		if ( RuntimeServices.EqualityOperator( AtrasRead.loadOk, 1 ) && ( !atrasSet || oldNo != atrasNo ) )
 		{
 			atrasSet = true;
 			// Negative numbers clamp to 0. Nothing clamps the upper end against the atlas count.
