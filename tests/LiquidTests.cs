@@ -7,8 +7,9 @@ public class LiquidTests : Scene
 {
 	GameObject bone;
 
-	/// <summary>A skinned wall sloping back as it goes down (z = -0.3 y), cols x rows quads, all on one bone.</summary>
-	GameObject Wall(int cols = 4, int rows = 6)
+	/// <summary>A skinned wall sloping back as it goes down (z = -0.3 y), cols x rows quads, all on one bone
+	/// (weight0, and the rest split over the next two influences).</summary>
+	GameObject Wall(int cols = 4, int rows = 6, bool bottomEdgeFirst = false, float weight0 = 1)
 	{
 		var v = new Vector3[(cols + 1) * (rows + 1)];
 		for (int r = 0; r <= rows; r++)
@@ -18,9 +19,9 @@ public class LiquidTests : Scene
 			for (int c = 0; c < cols; c++)
 			{
 				int a = r * (cols + 1) + c, d = a + cols + 1;
-				t.AddRange(new[] { a, a + 1, d, a + 1, d + 1, d });
+				t.AddRange(bottomEdgeFirst ? new[] { a, a + 1, d, d, d + 1, a + 1 } : new[] { a, a + 1, d, a + 1, d + 1, d });
 			}
-		var mesh = new Mesh { vertices = v, triangles = t.ToArray(), boneWeights = v.Select(_ => new BoneWeight { weight0 = 1 }).ToArray() };
+		var mesh = new Mesh { vertices = v, triangles = t.ToArray(), boneWeights = v.Select(_ => new BoneWeight { weight0 = weight0, weight1 = (1 - weight0) / 2, weight2 = (1 - weight0) / 2 }).ToArray() };
 		bone = new GameObject("Bone");
 		Make("GUI Text", g => g.AddComponent<GUIText>());
 		return Make("Wall", g => { var s = g.AddComponent<SkinnedMeshRenderer>(); s.sharedMesh = mesh; s.bones = new[] { bone.transform }; g.AddComponent<SideIndex>(); });
@@ -38,13 +39,16 @@ public class LiquidTests : Scene
 	[Fact]
 	public void ManagedDropSlidesDownTheSkinnedWallAndFollowsItsBone()
 	{
-		var wall = Wall();
+		var wall = Wall(weight0: 0.6f);
 		var drop = Host.Prefab("drop");
 		drop.AddComponent<LiquidObj>();
 		var manager = Make("Manager", g => { var l = g.AddComponent<Liquid_Manager>(); l.MeshObj = wall; l.emittObj = drop; }).GetComponent<Liquid_Manager>();
-		Host.Run(2, 0.05f);
+		Host.Step(0.05f);
 		var d = (LiquidObj)Object.FindObjectsOfType(typeof(LiquidObj)).Single();
 		Assert.Same(Private<Vector3[]>(manager, "av"), d.av);
+		OnWall(d.transform.position);
+		Assert.NotEqual(Vector3.zero, d.transform.position);
+		Host.Run(5, 0.05f);
 		Vector3 start = d.transform.position;
 		Host.Run(5, 0.05f);
 		Assert.True(d.transform.position.y < start.y - 0.3f);
@@ -79,6 +83,23 @@ public class LiquidTests : Scene
 	}
 
 	[Fact]
+	public void PlacedDropSlidesDownItsFaceEvenWhenTheLowEdgeComesFirst()
+	{
+		var wall = Wall(1, 1, true);
+		var drop = Host.Prefab("drop");
+		drop.AddComponent<LiquidObj>();
+		var manager = Make("Manager", g => { var l = g.AddComponent<Liquid_Manager>(); l.MeshObj = wall; l.emittObj = drop; l.value = 8; });
+		Host.Step(0.05f);
+		manager.SendMessage("HitRdmSet", new List<int> { 1 });
+		var drops = ((LiquidObj[])Object.FindObjectsOfType(typeof(LiquidObj))).Skip(1).ToList();
+		var start = drops.Select(x => x.transform.position).ToList();
+		Host.Step(0.05f);
+		var inside = Enumerable.Range(0, drops.Count).Where(i => start[i].x < 1 && start[i].y > -1 && start[i].y < start[i].x - 1).ToList();
+		Assert.NotEmpty(inside);
+		Assert.All(inside, i => { Assert.Equal(start[i].x, drops[i].transform.position.x, 3); Assert.True(drops[i].transform.position.y < start[i].y - 0.05f); });
+	}
+
+	[Fact]
 	public void AreaTriggerSpawnsDropsOnItsOwnTriangles()
 	{
 		var wall = Wall();
@@ -93,12 +114,16 @@ public class LiquidTests : Scene
 		Assert.Equal(5, drops.Length);
 		Assert.All(drops.Skip(1), x => Assert.Contains(x.idxNo / 3, area.areaIndex));
 		Assert.All(drops.Skip(1), x => Assert.InRange(x.transform.localScale.x, 0.5f, 2f));
+		wall.transform.position = new Vector3(10, 0, 0);
+		area = Make("Area2", g => { g.transform.position = new Vector3(11, -1, 0.3f); g.transform.localScale = new Vector3(1.4f, 1, 1); var a = g.AddComponent<Liquid_area>(); a.MeshObj = wall; }).GetComponent<Liquid_area>();
+		Host.Step(0.05f);
+		Assert.Equal(new[] { 1, 10 }, area.areaIndex);
 	}
 
 	[Fact]
 	public void Liquid2GrowsItsDropsThenSlidesThemDownTheWall()
 	{
-		var wall = Wall();
+		var wall = Wall(weight0: 0.6f);
 		Make("Liquid", g => { var l = g.AddComponent<Liquid2>(); l.MeshObj = wall; l.emittObj = Host.Prefab("drop"); l.value = 3; });
 		Host.Step(0.05f);
 		var drops = Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Where(t => t.name == "drop(Clone)").ToList();

@@ -203,6 +203,16 @@ public class TouchTests : Scene
 		Finger(0, center, TouchPhase.Ended);
 		Host.Step();
 		Assert.Equal((10, "dClick", new Vector3(0, 1, 0)), (block.layer, rec.got[3], rec.at));
+		Finger(0, new Vector2(100, 100), TouchPhase.Began);
+		Finger(1, center, TouchPhase.Began);
+		Host.Step();
+		Finger(0, new Vector2(100, 100), TouchPhase.Stationary);
+		Finger(1, center);
+		Host.Step();
+		Finger(1, center, TouchPhase.Ended);
+		Host.Step();
+		Assert.Equal(new[] { "TouchPosition", "TouchPosition", "dClick" }, rec.got.GetRange(4, rec.got.Count - 4));
+		Assert.Equal(new Vector3(0, 1, 0), rec.at);
 	}
 
 	[Fact]

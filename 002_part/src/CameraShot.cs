@@ -38,6 +38,8 @@ public class CameraShot : MonoBehaviour {
 	private void ResetSet() {
 		Debug.Log ("Film Reset");
 		shotCount = 0;
+		// A reset releases the films it replaces.
+		if(rt != null) for(int i = 0;i<rt.Length;i++){ DestroyImmediate(rt[i]); DestroyImmediate(tex[i]); }
 		// ピクセルサイズに合わせ rendertTexture生成
 		rt = new RenderTexture[film.Length];
 		tex = new Texture2D[film.Length];

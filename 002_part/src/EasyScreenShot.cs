@@ -73,6 +73,9 @@ public class EasyScreenShot : MonoBehaviour {
 		RenderTexture.active = null;
 		
 		OutputFile(tex);
+		// Released once written, in edit mode too.
+		DestroyImmediate(rt);
+		DestroyImmediate(tex);
 	}
 	
 	
@@ -102,6 +105,8 @@ public class EasyScreenShot : MonoBehaviour {
 		cam.backgroundColor = bgColor;
 		
 		OutputFile(tex);
+		DestroyImmediate(rt);
+		DestroyImmediate(tex);
 	}
 	
 	

@@ -93,8 +93,9 @@ using System;
 
 			av = new Vector3[mesh.vertices.Length];
 
-			// Only the first two bone influences are baked. delta is the vertex's world position
-			// in the bone's local space, so TransformPoint later gives its bone-driven position.
+			// Only the first two bone influences are baked, their weights scaled to sum to one.
+			// delta is the vertex's world position in the bone's local space, so TransformPoint
+			// later gives its bone-driven position.
 			for (int i=0; i<mesh.vertexCount; i++)
 			{
 			    var p = mesh.vertices[i];
@@ -117,7 +118,7 @@ using System;
 			            vertBones.Add(bk);
 			            
 			            bk.bone = smr.bones[ids[j]];
-			            bk.weight = ws[j];
+			            bk.weight = ws[j] / (ws[0] + ws[1]);
 			            bk.delta = bk.bone.InverseTransformPoint(p);
 			        }
 			    }
@@ -610,6 +611,9 @@ using System;
 			lobj[dNo].next = 0;
 			lobj[dNo].oldlineP1 = 0;
 			lobj[dNo].oldlineP2 = 0;
+			// A new face has no entry edge, and speed starts again from rest.
+			lobj[dNo].skipP = 3;
+			lobj[dNo].oldSpeed = 0;
 			lobj[dNo].Func = new Delegater(SetStart);
 
 			Matrix4x4 g = Matrix4x4.identity;
@@ -632,10 +636,11 @@ using System;
 
 		/// <summary>
 		/// IndexList holds triangle numbers, not index offsets. This path skips the grow-in state.
+		/// An empty list places none.
 		/// </summary>
 		void HitRdmSet(List<int> IndexList){
 
-			for(dNo = 0;dNo < value; dNo++){
+			for(dNo = 0;dNo < value && IndexList.Count > 0; dNo++){
 				lobj[dNo].eObj = Instantiate(emittObj,Vector3.zero,Quaternion.identity) as GameObject;
 				
 				Vector3 tcenter = Vector3.zero;
@@ -663,6 +668,10 @@ using System;
 				lobj[dNo].next = 0;
 				lobj[dNo].oldlineP1 = 0;
 				lobj[dNo].oldlineP2 = 0;
+				lobj[dNo].skipP = 3;
+				lobj[dNo].lineEnd = false;
+				lobj[dNo].oldSpeed = 0;
+				lobj[dNo].lineOut = 0;
 				lobj[dNo].Func = new Delegater(TraceSurface);
 				
 				Matrix4x4 g = Matrix4x4.identity;
@@ -850,12 +859,12 @@ using System;
 		}
 		
 		/// <summary>
-		/// Returns the length of each row of the upper 3x3.
+		/// Returns the length of each column (basis vector) of the upper 3x3.
 		/// </summary>
 		public Vector3 GetScale(Matrix4x4 m) {
-			var x = Mathf.Sqrt(m.m00 * m.m00 + m.m01 * m.m01 + m.m02 * m.m02);
-			var y = Mathf.Sqrt(m.m10 * m.m10 + m.m11 * m.m11 + m.m12 * m.m12);
-			var z = Mathf.Sqrt(m.m20 * m.m20 + m.m21 * m.m21 + m.m22 * m.m22);
+			var x = Mathf.Sqrt(m.m00 * m.m00 + m.m10 * m.m10 + m.m20 * m.m20);
+			var y = Mathf.Sqrt(m.m01 * m.m01 + m.m11 * m.m11 + m.m21 * m.m21);
+			var z = Mathf.Sqrt(m.m02 * m.m02 + m.m12 * m.m12 + m.m22 * m.m22);
 			
 			return new Vector3(x, y, z);
 		}

@@ -32,7 +32,8 @@ public class Liquid_Manager : MonoBehaviour {
 		av = new Vector3[mesh.vertices.Length];
 
 		index = mesh.triangles;
-		// Only the first two bone influences are kept; zero weights are skipped.
+		// Only the first two bone influences are kept, their weights scaled to sum to one; zero
+		// weights are skipped.
 		for(int noCp=0;noCp<mesh.vertexCount;noCp++)
 		{
 			Vector3 vectex_ = mesh.vertices[noCp];
@@ -56,7 +57,7 @@ public class Liquid_Manager : MonoBehaviour {
 					var bone = new Bone();
 					Bones.Add(bone);
 					bone.bone = smr.bones[indexs_[noW]];
-					bone.weight = weights[noW];
+					bone.weight = weights[noW] / (weights[0] + weights[1]);
 					// The vertex in the bone's local space at start, so TransformPoint later
 					// follows the bone's motion.
 					bone.delta=bone.bone.InverseTransformPoint(vectex_);
@@ -64,6 +65,8 @@ public class Liquid_Manager : MonoBehaviour {
 			}
 		}
 		Debug.Log("ALLBONES"+allBones.Count+"/"+mesh.vertices.Length);
+		// The first drop is placed on the skinned vertex positions, so av is filled first.
+		nowMesh ();
 		RdmSet (1);
 	}
 
@@ -104,11 +107,11 @@ public class Liquid_Manager : MonoBehaviour {
 	}
 	/// <summary>
 	/// Spawns value drops on random triangles from IndexList, multiplied by 3 to get index offsets.
-	/// An empty list makes IndexList[0] throw.
+	/// An empty list spawns none.
 	/// </summary>
 	void HitRdmSet (List<int> IndexList)
 	{
-		for (int i = 0; i < value; i++) {
+		for (int i = 0; i < value && IndexList.Count > 0; i++) {
 			GameObject testobj = Instantiate (emittObj, Vector3.zero, Quaternion.identity) as GameObject;
 			LiquidObj lObj = testobj.GetComponent<LiquidObj> ();
 			int setno = UnityEngine.Random.Range (0, IndexList.Count);

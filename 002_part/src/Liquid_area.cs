@@ -17,15 +17,15 @@ public class Liquid_area : MonoBehaviour {
 		mesh = smr.sharedMesh;
 		av = mesh.vertices;
 
-		// Collects triangle numbers whose mesh-space centroid lies within half the x scale of this
-		// object's world position.
+		// Collects triangle numbers whose centroid, taken to world space, lies within half the x
+		// scale of this object's world position.
 		areaIndex = new List<int>();
 		int[] index = mesh.triangles;
 		for (int i = 0; i < index.Length; i += 3)
         {
 			int j = 0;
 			Vector3 midp = (av [index [i]] + av [index [i+1]] + av [index [i+2]]) / 3;
-			if (Vector3.Distance (midp, transform.position) < transform.localScale.x/2) {
+			if (Vector3.Distance (MeshObj.transform.TransformPoint (midp), transform.position) < transform.localScale.x/2) {
 				areaIndex.Add (i/3);
 			}
 		}

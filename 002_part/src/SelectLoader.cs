@@ -178,9 +178,10 @@ public class SelectLoader : MonoBehaviour {
 				g.uiMarkTime3.text =  star +opt[4] + "秒";
 				g.endTimeValue = float.Parse(opt[1]);
 			setCorn_vertex sc  = cornBaseObj.GetComponent<setCorn_vertex>();
-			// Line breaks and spaces are removed so every remaining character is a single map
+			// Line breaks, tabs and spaces are removed so every remaining character is a single map
 			// digit.
 			opt[5] = opt[5].Replace("\r\n",string.Empty);
+			opt[5] = opt[5].Replace("\n",string.Empty).Replace("\t",string.Empty);
 			opt[5] = opt[5].Replace(" ",string.Empty);
 			sc.map = new int[opt[5].Length];
                 for (int j = 0; j < opt[5].Length; j++)

@@ -156,8 +156,10 @@ public class TouchChecker3 : MonoBehaviour {
 		{
 			// Tags and names come from the collider's parent object.
 			hitobj[no] = hit.collider.transform.parent.gameObject;
-			if(hitobj[no].tag == "reset")
+			// bset 3 marks a held reset press, so the roll starts once per press.
+			if(hitobj[no].tag == "reset" && bset[no] != 3)
 			{
+				bset[no] = 3;
 				// Wakes sleeping bodies so they react to the desk roll.
 				Rigidbody[] rigidbodies = FindObjectsOfType(typeof(Rigidbody)) as Rigidbody[];
 				foreach (Rigidbody rig in rigidbodies)

@@ -120,7 +120,7 @@ public class TouchCheckerMypage : MonoBehaviour
                 {
                     if (bset[i] != 2)
                     {
-                        Ray dragRay = Camera.main.ScreenPointToRay(Input.mousePosition);
+                        Ray dragRay = Camera.main.ScreenPointToRay(dragPos[i]);
                         RaycastHit hit2;
                         if (Physics.Raycast(dragRay, out hit2, Mathf.Infinity, dragLayerMask))//ドラッグレイを飛ばしてヒットゲームオブジェクトがあるか
                         {
@@ -148,7 +148,7 @@ public class TouchCheckerMypage : MonoBehaviour
                 RaycastHit hit2;
                 if (Physics.Raycast(dragRay, out hit2, Mathf.Infinity, dragLayerMask))//ドラッグレイを飛ばしてヒットゲームオブジェクトがあるか
                 {
-                    Vector2 x = dragStart[i] - (Vector2)Input.mousePosition;
+                    Vector2 x = dragStart[i] - (Vector2)dragPos[i];
 
                     if (bset[i] == 2)
                     {

@@ -40,11 +40,11 @@ public class TouchCorn : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only the first multiTouchCount touches are handled; a fingerId at or above it is never
-	/// cleared or checked by dragCheck.
+	/// Only the first multiTouchCount touches are handled; the slots of fingerIds 0 to 9 are all
+	/// cleared and checked by dragCheck.
 	/// </summary>
 	protected virtual void CheckTouch () {
-		for(i = 0; i < multiTouchCount; i++)
+		for(i = 0; i < 10; i++)
 		{
 			tslot[i] = false;
 		}
@@ -96,7 +96,7 @@ public class TouchCorn : MonoBehaviour {
 	}
 	
 	private void dragCheck(){
-		for(int no = 0; no < multiTouchCount; no++)
+		for(int no = 0; no < 10; no++)
 		{
 			//boolでタッチしてなければチェック
 			if(!tslot[no]){

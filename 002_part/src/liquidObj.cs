@@ -420,6 +420,8 @@ public class LiquidObj : MonoBehaviour
 		next = 0;
 		oldlineP1 = 0;
 		oldlineP2 = 0;
+		// A fresh placement has no entry edge, so all three edges are probed.
+		skipP = 3;
 		Func = TraceSurface;
 
 
@@ -453,6 +455,7 @@ public class LiquidObj : MonoBehaviour
 		next = 0;
 		oldlineP1 = 0;
 		oldlineP2 = 0;
+		skipP = 3;
 		Func = TraceSurface;
 
 
@@ -604,13 +607,13 @@ public class LiquidObj : MonoBehaviour
 		// Assuming the bottom row of the matrix is (0, 0, 0, 1)
 
 		// Scale on x-axis is x-basis vector's magnitude. (Pythagorean theorem.)
-		float sX = Mathf.Sqrt(m.m00 * m.m00 + m.m01 * m.m01 + m.m02 * m.m02);
+		float sX = Mathf.Sqrt(m.m00 * m.m00 + m.m10 * m.m10 + m.m20 * m.m20);
 
 		// Scale on y-axis is y-basis vector's magnitude. (Pythagorean theorem.)
-		float sY = Mathf.Sqrt(m.m10 * m.m10 + m.m11 * m.m11 + m.m12 * m.m12);
+		float sY = Mathf.Sqrt(m.m01 * m.m01 + m.m11 * m.m11 + m.m21 * m.m21);
 
 		// Scale on z-axis is z-basis vector's magnitude. (Pythagorean theorem.)
-		float sZ = Mathf.Sqrt(m.m20 * m.m20 + m.m21 * m.m21 + m.m22 * m.m22);
+		float sZ = Mathf.Sqrt(m.m02 * m.m02 + m.m12 * m.m12 + m.m22 * m.m22);
 
 		return new Vector3(sX, sY, sZ);
 	}

@@ -202,7 +202,7 @@ namespace UnityEngine
 			}
 		}
 
-		static void DestroyNow(Object obj)
+		internal static void DestroyNow(Object obj)
 		{
 			if (obj.destroyed) return;
 			if (obj is GameObject g)

@@ -28,6 +28,7 @@ namespace UnityEngine
 		}
 		public static void Destroy(Object obj) => Host.Destroy(obj, 0);
 		public static void Destroy(Object obj, float t) => Host.Destroy(obj, t);
+		public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object target) { }
 		public static Object[] FindObjectsOfType(Type type)
 		{
