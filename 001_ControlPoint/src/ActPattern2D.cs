@@ -1,4 +1,3 @@
-using Boo.Lang.Runtime;
 using UnityEngine;
 using System.Collections;
 using UnityScript.Lang;
@@ -37,7 +36,7 @@ public class ActPattern2D : MonoBehaviour
 		atras = (AtrasSet2D)GetComponent( "AtrasSet2D" );
 		while ( !ptn.loadOk )
 			yield return null;
-		print( RuntimeServices.op_Addition( ( ( System.Array )ptn.act ).Length, "///" ) );
+		print( ptn.act.Length + "///" );
 		PatternSet( firstActNo );
 	}
 	
@@ -61,7 +60,7 @@ public class ActPattern2D : MonoBehaviour
 		nowtime = 0;
 		nexttime = ptn.act[no].pattern[pNo].time;
 		nowNo = no;
-		endNo = ( ( System.Array )ptn.act[no].pattern ).Length;
+		endNo = ptn.act[no].pattern.Length;
 		add = 1;
 	}
 	
@@ -131,7 +130,7 @@ public class ActPattern2D : MonoBehaviour
 					if ( pNo < 0 )
 					{
 						pNo = 0;
-						add = ( add *= -1 );
+						add *= -1;
 					}
 					else
 					{
@@ -199,15 +198,14 @@ public class ActPattern2D_2Plane : MonoBehaviour
 	{
 		ptn = (ActPatternRead)patternObj.GetComponent( "ActPatternRead" );
 		atras = new AtrasSet2D[2]{ (AtrasSet2D)planeObj[0].GetComponent( "AtrasSet2D" ), (AtrasSet2D)planeObj[1].GetComponent( "AtrasSet2D" ) };
-		int i = ( int )(0);
 		// The second plane starts fully transparent so that only plane 0 is visible before the
 		// first frame change.
 		Color col = planeObj[1].GetComponent<Renderer>().material.color;
-		col.a = ( i = 0 );
+		col.a = 0;
 		planeObj[1].GetComponent<Renderer>().material.color = col;
 		while ( !ptn.loadOk )
 			yield return null;
-		print( RuntimeServices.op_Addition( ( ( System.Array )ptn.act ).Length, "///" ) );
+		print( ptn.act.Length + "///" );
 		PatternSet( firstActNo );
 	}
 	
@@ -224,13 +222,11 @@ public class ActPattern2D_2Plane : MonoBehaviour
 			// frame isn't faded with stale UVs.
 			if ( atras[1].atrasNo == atras[1].oldNo )
 			{
-				float a = ( float )( pat );
 				Color col = planeObj[1].GetComponent<Renderer>().material.color;
-				col.a = ( a = pat );
+				col.a = pat;
 				planeObj[1].GetComponent<Renderer>().material.color = col;
-				float j = ( ( float )( 1 - pat ) );
 				Color tcol = planeObj[0].GetComponent<Renderer>().material.color;
-				tcol.a = ( j = 1 - pat );
+				tcol.a = 1 - pat;
 				planeObj[0].GetComponent<Renderer>().material.color = tcol;
 			}
 		}
@@ -244,7 +240,7 @@ public class ActPattern2D_2Plane : MonoBehaviour
 		// plays ten times slower.
 		nexttime = ptn.act[no].pattern[pNo].time * 10;
 		nowNo = no;
-		endNo = ( ( System.Array )ptn.act[no].pattern ).Length;
+		endNo = ptn.act[no].pattern.Length;
 		add = 1;
 	}
 	
@@ -299,7 +295,7 @@ public class ActPattern2D_2Plane : MonoBehaviour
 					if ( pNo < 0 )
 					{
 						pNo = 0;
-						add = ( add *= -1 );
+						add *= -1;
 					}
 					else
 					{
@@ -314,7 +310,7 @@ public class ActPattern2D_2Plane : MonoBehaviour
 			oldvalue = value;
 			atras[1].atrasNo = ( int )oldvalue;
 			temp++;
-			print( RuntimeServices.op_Addition( RuntimeServices.op_Addition( temp, "___" ), pNo ) );
+			print( temp + "___" + pNo );
 		}
 		value = ptn.act[nowNo].pattern[pNo].no;
 		atras[0].atrasNo = ( int )Math.Floor( value );

@@ -1,4 +1,3 @@
-using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityScript.Lang;
 using System;
@@ -28,7 +27,7 @@ public class ActPatternRead : MonoBehaviour
 	/// </summary>
 	public virtual void  PatternReading ()
 	{
-		string num = txtDataFile.text;
+		string text = txtDataFile.text;
 		string data = string.Empty;
 		int start = 0;
 		int end = 0;
@@ -37,7 +36,7 @@ public class ActPatternRead : MonoBehaviour
 		{
 			// The search starts at ii + 1 from - 1, so a "[" at index 0 is counted too. The second
 			// pass starts from the same - 1, so the two passes stay consistent.
-			ii = num.IndexOf( "[", ii + 1 );
+			ii = text.IndexOf( "[", ii + 1 );
 			if ( ii != - 1 )
 				actCount++;
 		}
@@ -49,34 +48,34 @@ public class ActPatternRead : MonoBehaviour
 		for ( int i = 0; i < actCount; i++ )
 		{
 			actPatternData tAct = new actPatternData();
-			start = num.IndexOf( "[", start + 1 ) + 1;
-			end = num.IndexOf( "]", start + 1 );
-			data = num.Substring( start, end - start );
-			string[] bdata = data.Split( new char[]{ ","[0] } );
-			print( RuntimeServices.op_Addition( RuntimeServices.op_Addition( i, "__" ), bdata[0] ) );
+			start = text.IndexOf( "[", start + 1 ) + 1;
+			end = text.IndexOf( "]", start + 1 );
+			data = text.Substring( start, end - start );
+			string[] bdata = data.Split( ',' );
+			print( i + "__" + bdata[0] );
 			tAct.no = ( int )UnityBuiltins.parseFloat( bdata[0] );
 			tAct.name = bdata[1];
 			tAct.type = bdata[2];
 			tAct.nextAct = ( int )UnityBuiltins.parseFloat( bdata[3] );
 			start = end + 1;
-			end = num.IndexOf( "-----", start + 1 );
-			data = num.Substring( start, end - start );
-			string[] pdata = data.Split( new char[]{ ","[0] } );
+			end = text.IndexOf( "-----", start + 1 );
+			data = text.Substring( start, end - start );
+			string[] pdata = data.Split( ',' );
 			// The text ends with a trailing entry after the last comma, hence the -1. For example,
 			// 11 fields give 2 frames.
-			int pc = ( ( ( ( System.Array )pdata ).Length - 1 ) / 5 );
-			print( RuntimeServices.op_Addition( RuntimeServices.op_Addition( i, "/" ), pc ) );
-			tAct.pattern = new PatternData[pc];
-			for ( int ii2 = 0; ii2 < pc; ii2++ )
+			int frameCount = ( pdata.Length - 1 ) / 5;
+			print( i + "/" + frameCount );
+			tAct.pattern = new PatternData[frameCount];
+			for ( int f = 0; f < frameCount; f++ )
 			{
-				PatternData P = new PatternData();
+				PatternData frame = new PatternData();
 				// Field order in each group: no, time, hold, ofsX, ofsY.
-				P.no = UnityBuiltins.parseFloat( pdata[ii2 * 5] );
-				P.time = UnityBuiltins.parseFloat( pdata[ii2 * 5 + 1] );
-				P.hold = UnityBuiltins.parseFloat( pdata[ii2 * 5 + 2] );
-				P.ofsX = UnityBuiltins.parseFloat( pdata[ii2 * 5 + 3] );
-				P.ofsY = UnityBuiltins.parseFloat( pdata[ii2 * 5 + 4] );
-				tAct.pattern[ii2] = P;
+				frame.no = UnityBuiltins.parseFloat( pdata[f * 5] );
+				frame.time = UnityBuiltins.parseFloat( pdata[f * 5 + 1] );
+				frame.hold = UnityBuiltins.parseFloat( pdata[f * 5 + 2] );
+				frame.ofsX = UnityBuiltins.parseFloat( pdata[f * 5 + 3] );
+				frame.ofsY = UnityBuiltins.parseFloat( pdata[f * 5 + 4] );
+				tAct.pattern[f] = frame;
 			}
 			act[i] = tAct;
 			tAct = null;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityScript.Lang;
-using Boo.Lang.Runtime;
 using System;
 
 [System.Serializable]
@@ -68,21 +67,20 @@ public class AtrasSet2D : MonoBehaviour
 	{
 		// The UVs are recomputed on first load or whenever the atlas number changes, once the
 		// reader has loaded.
-		if ( RuntimeServices.EqualityOperator( AtrasRead.loadOk, 1 ) && ( !atrasSet || oldNo != atrasNo ) )
+		if ( AtrasRead.loadOk && ( !atrasSet || oldNo != atrasNo ) )
 		{
 			atrasSet = true;
 			// Negative numbers clamp to 0. Nothing clamps the upper end against the atlas count.
 			if ( atrasNo < 0 )
 				atrasNo = 0;
-			float a_x = ( float )( AtrasRead.atrasData[atrasNo].sizeX );
-			float a_y = ( float )( AtrasRead.atrasData[atrasNo].sizeY );
+			float a_x = AtrasRead.atrasData[atrasNo].sizeX;
+			float a_y = AtrasRead.atrasData[atrasNo].sizeY;
 			float xsc = ( a_x / AtrasRead.TexsizeX );
 			float ysc = ( a_y / AtrasRead.TexsizeY );
 			float xoff = ( UnityBuiltins.parseFloat( AtrasRead.atrasData[atrasNo].uvX0 ) / AtrasRead.TexsizeX );
 			// Texture V runs upward, so the pixel top is flipped. For example, with a texture
 			// height of 512, y 0 and h 240, the offset is 1 - 240/512.
 			float yoff = ( 1 - UnityBuiltins.parseFloat( AtrasRead.atrasData[atrasNo].uvY1 ) / AtrasRead.TexsizeY - UnityBuiltins.parseFloat( AtrasRead.atrasData[atrasNo].uvY0 ) / AtrasRead.TexsizeY );
-			float ysca = ( a_y / a_x );
 			if ( scaleFit )
 			{
 				print( "fit" );
@@ -91,13 +89,13 @@ public class AtrasSet2D : MonoBehaviour
 					// A GUI mesh lies in the XZ plane, so height goes to Z and the scale the object
 					// has at Awake is multiplied rather than replaced.
 					transform.localScale = new Vector3( baseScale.x * a_x / 100, baseScale.y, baseScale.z * a_y / 100 );
-					transform.localPosition = new Vector3( offsetX, ( float )0, offsetY ) + basePos;
+					transform.localPosition = new Vector3( offsetX, 0, offsetY ) + basePos;
 				}
 				else
 				{
 					// A size of 100 pixels maps to one unit of scale.
 					transform.localScale = new Vector3( a_x / 100, a_y / 100, transform.localScale.z );
-					transform.localPosition = new Vector3( offsetX, offsetY, ( float )0 ) + basePos;
+					transform.localPosition = new Vector3( offsetX, offsetY, 0 ) + basePos;
 				}
 			}
 			GetComponent<Renderer>().material.mainTextureOffset = new Vector2( xoff, yoff );

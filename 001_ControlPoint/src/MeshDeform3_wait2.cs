@@ -29,7 +29,7 @@ public class MeshDeform3_wait2 : MonoBehaviour
 	{
 		// Each access to mesh.vertices returns a new copy, so the rest-pose positions are cached
 		// once in cpx/cpy/cpz and never changed afterwards.
-		mesh = ((Component)this).GetComponent<MeshFilter>().mesh;
+		mesh = GetComponent<MeshFilter>().mesh;
 		actvertices = mesh.vertices;
 		cpx = new float[mesh.vertices.Length];
 		cpy = new float[mesh.vertices.Length];
@@ -41,7 +41,7 @@ public class MeshDeform3_wait2 : MonoBehaviour
 			cpz[i] = mesh.vertices[i].z;
 		}
 		targetCount = bone.Length;
-		baseMat = ((Component)this).transform.localToWorldMatrix;
+		baseMat = transform.localToWorldMatrix;
 		// holdMat stores, per bone, the rest-pose map from this object's local space into the
 		// bone's local space; Update maps back through the bone's current matrix to get the moved
 		// vertex.
@@ -49,7 +49,7 @@ public class MeshDeform3_wait2 : MonoBehaviour
 		for (int i = 0; i < targetCount; i++)
 		{
 			bone[i].targetObject.GetComponent<Renderer>().enabled = false;
-			holdMat[i] = bone[i].targetObject.transform.worldToLocalMatrix * ((Component)this).transform.worldToLocalMatrix.inverse;
+			holdMat[i] = bone[i].targetObject.transform.worldToLocalMatrix * transform.worldToLocalMatrix.inverse;
 		}
 		meshwait = new wait[mesh.vertices.Length];
 		for (int i = 0; i < mesh.vertices.Length; i++)
@@ -57,39 +57,39 @@ public class MeshDeform3_wait2 : MonoBehaviour
 			meshwait[i] = new wait();
 			meshwait[i].count = 0;
 		}
-		float num2 = default(float);
+		float dist = 0f;
 		for (int j = 0; j < targetCount; j++)
 		{
 			for (int i = 0; i < mesh.vertices.Length; i++)
 			{
-				float num = default(float);
+				float weight = 0f;
 				// Without a weight map the weight falls off with world distance from the bone;
 				// with one, the red channel at the vertex UV is the weight.
 				if (bone[j].weightMap == null)
 				{
-					Vector3 vector = new Vector3(cpx[i], cpy[i], cpz[i]);
-					vector = baseMat.MultiplyPoint3x4(vector);
-					num2 = Vector3.Distance(vector, bone[j].targetObject.transform.position);
-					num = distMake(j, num2);
+					Vector3 worldPos = new Vector3(cpx[i], cpy[i], cpz[i]);
+					worldPos = baseMat.MultiplyPoint3x4(worldPos);
+					dist = Vector3.Distance(worldPos, bone[j].targetObject.transform.position);
+					weight = distMake(j, dist);
 				}
 				else
 				{
 					// UV is scaled by size minus one, so UV 1.0 lands on the last pixel instead of
 					// one past it.
-					Color pixel = bone[j].weightMap.GetPixel((int)(mesh.uv[i].x * (float)(((Texture)bone[j].weightMap).width - 1)), (int)(mesh.uv[i].y * (float)(((Texture)bone[j].weightMap).height - 1)));
-					num = pixel.r;
-					print(i + "//" + num);
+					Color pixel = bone[j].weightMap.GetPixel((int)(mesh.uv[i].x * (bone[j].weightMap.width - 1)), (int)(mesh.uv[i].y * (bone[j].weightMap.height - 1)));
+					weight = pixel.r;
+					print(i + "//" + weight);
 				}
 				// Only bones with a weight above zero are kept for a vertex, so a vertex with no
 				// influencing bone stays at rest.
-				if (!(num <= 0f))
+				if (!(weight <= 0f))
 				{
 					meshwait[i].bone.Add(j);
-					if (!(num2 <= 1f))
+					if (!(dist <= 1f))
 					{
-						num2 = 1f;
+						dist = 1f;
 					}
-					meshwait[i].m.Add(num);
+					meshwait[i].m.Add(weight);
 					meshwait[i].count = meshwait[i].count + 1;
 				}
 			}
@@ -102,16 +102,16 @@ public class MeshDeform3_wait2 : MonoBehaviour
 			{
 				continue;
 			}
-			float num3 = 0f;
+			float sum = 0f;
 			for (int j = 0; j < meshwait[i].count; j++)
 			{
-				num3 += meshwait[i].m[j];
+				sum += meshwait[i].m[j];
 			}
 			for (int j = 0; j < meshwait[i].count; j++)
 			{
-				if (!(num3 <= 1f))
+				if (!(sum <= 1f))
 				{
-					meshwait[i].m[j] = meshwait[i].m[j] / num3;
+					meshwait[i].m[j] = meshwait[i].m[j] / sum;
 				}
 			}
 		}
@@ -121,25 +121,25 @@ public class MeshDeform3_wait2 : MonoBehaviour
 	{
 		// The base matrix is rebuilt each frame so moving this object does not itself count as
 		// bone motion.
-		baseMat = ((Component)this).transform.worldToLocalMatrix.inverse;
+		baseMat = transform.worldToLocalMatrix.inverse;
 		for (int i = 0; i < mesh.vertices.Length; i++)
 		{
-			Vector3 vector = new Vector3(cpx[i], cpy[i], cpz[i]);
-			Vector3 a = new Vector3(0f, 0f, 0f);
+			Vector3 restPos = new Vector3(cpx[i], cpy[i], cpz[i]);
+			Vector3 moved = new Vector3(0f, 0f, 0f);
 			for (int j = 0; j < meshwait[i].count; j++)
 			{
 				int index = meshwait[i].bone[j];
-				Vector3 point = holdMat[index].MultiplyPoint3x4(vector);
-				Matrix4x4 rhs = bone[index].targetObject.transform.worldToLocalMatrix * baseMat;
-				Vector3 vector2 = rhs.inverse.MultiplyPoint3x4(point);
-				vector2 -= vector;
+				Vector3 bonePoint = holdMat[index].MultiplyPoint3x4(restPos);
+				Matrix4x4 boneMat = bone[index].targetObject.transform.worldToLocalMatrix * baseMat;
+				Vector3 offset = boneMat.inverse.MultiplyPoint3x4(bonePoint);
+				offset -= restPos;
 				// SmoothStep eases each bone's offset by its weight instead of scaling it
 				// linearly; a weight of 1 gives the full offset and 0 gives none.
-				vector2 = new Vector3(Mathf.SmoothStep(0f, vector2.x, meshwait[i].m[j]), Mathf.SmoothStep(0f, vector2.y, meshwait[i].m[j]), Mathf.SmoothStep(0f, vector2.z, meshwait[i].m[j]));
-				a += vector2;
+				offset = new Vector3(Mathf.SmoothStep(0f, offset.x, meshwait[i].m[j]), Mathf.SmoothStep(0f, offset.y, meshwait[i].m[j]), Mathf.SmoothStep(0f, offset.z, meshwait[i].m[j]));
+				moved += offset;
 			}
-			a += new Vector3(cpx[i], cpy[i], cpz[i]);
-			actvertices[i] = a;
+			moved += new Vector3(cpx[i], cpy[i], cpz[i]);
+			actvertices[i] = moved;
 		}
 		mesh.vertices = actvertices;
 	}
@@ -152,22 +152,22 @@ public class MeshDeform3_wait2 : MonoBehaviour
 	public virtual float distMake(int j, float dist2)
 	{
 		Vector3 lossyScale = bone[j].targetObject.transform.lossyScale;
-		Vector3 vector = Vector3.Lerp(Vector3.zero, lossyScale, bone[j].percent);
-		Vector3 vector2 = new Vector3(dist2, dist2, dist2);
-		lossyScale -= vector;
-		vector2 -= vector;
-		if (!(vector2.x >= 0f))
+		Vector3 inner = Vector3.Lerp(Vector3.zero, lossyScale, bone[j].percent);
+		Vector3 over = new Vector3(dist2, dist2, dist2);
+		lossyScale -= inner;
+		over -= inner;
+		if (!(over.x >= 0f))
 		{
-			vector2.x = 0f;
+			over.x = 0f;
 		}
-		if (!(vector2.y >= 0f))
+		if (!(over.y >= 0f))
 		{
-			vector2.y = 0f;
+			over.y = 0f;
 		}
-		if (!(vector2.z >= 0f))
+		if (!(over.z >= 0f))
 		{
-			vector2.z = 0f;
+			over.z = 0f;
 		}
-		return 1f - vector2.x / lossyScale.x;
+		return 1f - over.x / lossyScale.x;
 	}
 }

@@ -16,7 +16,7 @@ public class sePlay : MonoBehaviour
 
 	public virtual void Awake()
 	{
-		((Component)this).gameObject.AddComponent<AudioSource>();
+		gameObject.AddComponent<AudioSource>();
 		// Awake adds the AudioSource before play looks it up, so the start sound needs this order.
 		play(0);
 	}
@@ -33,7 +33,7 @@ public class sePlay : MonoBehaviour
 
 	public virtual void play(int no)
 	{
-		((Component)this).GetComponent<AudioSource>().clip = se_Clip[no];
-		((Component)this).GetComponent<AudioSource>().Play();
+		GetComponent<AudioSource>().clip = se_Clip[no];
+		GetComponent<AudioSource>().Play();
 	}
 }

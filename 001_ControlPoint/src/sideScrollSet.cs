@@ -25,7 +25,7 @@ public class sideScrollSet : MonoBehaviour
 
 	public virtual void Start()
 	{
-		camPos = ((Component)Camera.main).transform.position.y;
+		camPos = Camera.main.transform.position.y;
 		changePosition();
 	}
 
@@ -47,22 +47,22 @@ public class sideScrollSet : MonoBehaviour
 		// 22.8 and raising the camera by 0.5625 from its start height.
 		aspect = UnityBuiltins.parseFloat(Screen.height) / UnityBuiltins.parseFloat(Screen.width);
 		Camera.main.fieldOfView = 20f + 5f * aspect;
-		Vector3 camPosition = ((Component)Camera.main).transform.position;
+		Vector3 camPosition = Camera.main.transform.position;
 		// camPos is read once in Start, so the offset never accumulates across changes.
 		camPosition.y = camPos + 1f * aspect;
-		((Component)Camera.main).transform.position = camPosition;
-		float z = ((Component)Camera.main).transform.position.z;
+		Camera.main.transform.position = camPosition;
+		float z = Camera.main.transform.position.z;
 		// Opposite viewport corners give the left and right world edges; this object is centred
 		// between them and the arrows sit at the edges.
-		Vector3 vector = Camera.main.ViewportToWorldPoint(new Vector3(1f, 0f, z));
-		Vector3 vector2 = Camera.main.ViewportToWorldPoint(new Vector3(0f, 1f, z));
-		((Component)this).transform.position = new Vector3((vector.x + vector2.x) / 2f, vector.y, 0f);
-		L_allow.transform.position = new Vector3(vector2.x, vector.y, 0f);
-		R_allow.transform.position = new Vector3(vector.x, vector.y, 0f);
+		Vector3 rightBottom = Camera.main.ViewportToWorldPoint(new Vector3(1f, 0f, z));
+		Vector3 leftTop = Camera.main.ViewportToWorldPoint(new Vector3(0f, 1f, z));
+		transform.position = new Vector3((rightBottom.x + leftTop.x) / 2f, rightBottom.y, 0f);
+		L_allow.transform.position = new Vector3(leftTop.x, rightBottom.y, 0f);
+		R_allow.transform.position = new Vector3(rightBottom.x, rightBottom.y, 0f);
 		// The reset buttons sit 100 pixels below the top edge, whatever the screen height.
-		Vector3 vector3 = Camera.main.ViewportToWorldPoint(new Vector3(1f, (UnityBuiltins.parseFloat(Screen.height) - 100f) / UnityBuiltins.parseFloat(Screen.height), z - R_reset.transform.position.z));
-		Vector3 vector4 = Camera.main.ViewportToWorldPoint(new Vector3(0f, (UnityBuiltins.parseFloat(Screen.height) - 100f) / UnityBuiltins.parseFloat(Screen.height), z - L_reset.transform.position.z));
-		L_reset.transform.position = new Vector3(vector4.x, vector4.y, L_reset.transform.position.z);
-		R_reset.transform.position = new Vector3(vector3.x, vector3.y, R_reset.transform.position.z);
+		Vector3 rightReset = Camera.main.ViewportToWorldPoint(new Vector3(1f, (UnityBuiltins.parseFloat(Screen.height) - 100f) / UnityBuiltins.parseFloat(Screen.height), z - R_reset.transform.position.z));
+		Vector3 leftReset = Camera.main.ViewportToWorldPoint(new Vector3(0f, (UnityBuiltins.parseFloat(Screen.height) - 100f) / UnityBuiltins.parseFloat(Screen.height), z - L_reset.transform.position.z));
+		L_reset.transform.position = new Vector3(leftReset.x, leftReset.y, L_reset.transform.position.z);
+		R_reset.transform.position = new Vector3(rightReset.x, rightReset.y, R_reset.transform.position.z);
 	}
 }
