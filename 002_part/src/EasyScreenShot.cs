@@ -63,7 +63,7 @@ public class EasyScreenShot : MonoBehaviour {
 		cam.targetTexture = rt;
 		cam.Render();
 		RenderTexture.active = rt;
-		tex.ReadPixels(new Rect(0, 0, (float)cw, (float)ch), 0, 0);
+		tex.ReadPixels(new Rect(0, 0, cw, ch), 0, 0);
 		tex.Apply();
 		
 		cam.backgroundColor = bgColor;
@@ -96,7 +96,7 @@ public class EasyScreenShot : MonoBehaviour {
 		cam.targetTexture = rt;
 		cam.Render();
 		RenderTexture.active = rt;
-		tex.ReadPixels(new Rect(0, 0, (float)(int)pictureSize.x, (float)(int)pictureSize.y), 0, 0);
+		tex.ReadPixels(new Rect(0, 0, (int)pictureSize.x, (int)pictureSize.y), 0, 0);
 		tex.Apply();
 		
 		cam.targetTexture = null;

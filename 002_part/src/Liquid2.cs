@@ -337,7 +337,6 @@ using System;
 			int count = 0;
 
 			float yDown = 0;
-			float yCheck = 0;
 
 			float yOld1 = 0;
 			float yOld2 = 0;

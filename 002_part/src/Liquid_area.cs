@@ -23,7 +23,6 @@ public class Liquid_area : MonoBehaviour {
 		int[] index = mesh.triangles;
 		for (int i = 0; i < index.Length; i += 3)
         {
-			int j = 0;
 			Vector3 midp = (av [index [i]] + av [index [i+1]] + av [index [i+2]]) / 3;
 			if (Vector3.Distance (MeshObj.transform.TransformPoint (midp), transform.position) < transform.localScale.x/2) {
 				areaIndex.Add (i/3);

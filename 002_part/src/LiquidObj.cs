@@ -141,7 +141,6 @@ public class LiquidObj : MonoBehaviour
 		GameObject.Find ("GUI Text").GetComponent<GUIText> ().text = "TraceSurface";
 		Vector3[] vp = new Vector3[3];
 		float[] dist = new float[3];
-		Vector3 ret;
 		Vector3 center = Vector3.zero;
 		Vector3 n = Vector3.zero;
 
@@ -262,7 +261,6 @@ public class LiquidObj : MonoBehaviour
 					skipP = 3;
 					for (int i = 0; i < 3; i++) {
 						int noIdx = sideIndex [idxNo + i] * 3;
-						int tmpCnt = 0;
 
 						if (noIdx > -1) {
 							for (int ii = 0; ii < 3; ii++) {
@@ -522,7 +520,7 @@ public class LiquidObj : MonoBehaviour
 	/// </summary>
 	private bool GetHitPos(Vector3 x,Vector3 v,Vector3 v0, Vector3 v1 ,Vector3 v2){
 		dist = -1.0f;
-		Vector3 p, e0, e1,n;
+		Vector3 p, n;
 		Vector3 a, b, c;
 		Vector3 v0_v1 = v1 - v0;
 
